@@ -22,7 +22,7 @@ namespace RenreLia.Tests
         }
 
         /// <summary>
-        /// Answers one request with the given body and gives back the body it was sent.
+        /// Answers one request with the given body and gives back its method and body.
         /// </summary>
         private static Task<string> ServeOnce(HttpListener listener, string reply)
         {

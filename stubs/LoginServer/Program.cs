@@ -58,7 +58,7 @@ app.MapPost("/otp/guest/check", (GuestRequest request) =>
         {
             return Results.Json(new { rtn = 100, message = $"no code has inserted_idx {request.inserted_idx}" });
         }
-        if (code.used || code.expires <= DateTime.UtcNow)
+        if (!code.Live)
         {
             return Results.Json(new { rtn = 101, message = "the code has expired or been used" });
         }
@@ -75,7 +75,7 @@ app.MapPost("/otp/guest/enter", (GuestRequest request) =>
 {
     lock (gate)
     {
-        var code = codes.LastOrDefault(c => c.otp == request.otp && !c.used && c.expires > DateTime.UtcNow);
+        var code = codes.LastOrDefault(c => c.otp == request.otp && c.Live);
         if (code == null)
         {
             return Results.Json(new { rtn = 100, message = "no such code waits" });
@@ -89,7 +89,7 @@ app.MapPost("/otp/login", (GuestRequest request) =>
 {
     lock (gate)
     {
-        var code = codes.LastOrDefault(c => c.otp == request.otp && c.pos_sno == request.pos_sno && !c.used && c.expires > DateTime.UtcNow);
+        var code = codes.LastOrDefault(c => c.otp == request.otp && c.pos_sno == request.pos_sno && c.Live);
         if (code == null)
         {
             return Result(100, "the code is not valid for this POS");
@@ -124,6 +124,8 @@ class GuestCode
     public DateTime expires;
     public bool entered;
     public bool used;
+
+    public bool Live => !used && expires > DateTime.UtcNow;
 }
 
 record LoginRequest(string id, string password, string pos_sno, string login_status);
