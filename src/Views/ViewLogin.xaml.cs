@@ -84,7 +84,7 @@ namespace RenreLia.Views
             {
                 // A fixed password value opens the OTP panel and returns before the ID check or
                 // any server request.
-                if (PwbPassword.Password.ToString() == "12345tp")
+                if (PwbPassword.Password == "12345tp")
                 {
                     SpnLogin.Visibility = Visibility.Hidden;
                     SpnOTP.Visibility = Visibility.Visible;
@@ -110,7 +110,7 @@ namespace RenreLia.Views
                     // Dashes are removed from the ID and the password is hashed with
                     // GetEncryptSHA256 before it is sent. The cast of IsChecked assumes a
                     // two-state checkbox that is never null.
-                    Login reqJson = new Login(TxtId.Text.ToString().Replace("-", ""), CommClass.GetEncryptSHA256(PwbPassword.Password.ToString()), AppConfiguration.GetAppConfig("pos_sno", Define.CONFIG_PATH), (bool)ChkAutoLogin.IsChecked ? "A" : "N");
+                    Login reqJson = new Login(TxtId.Text.Replace("-", ""), CommClass.GetEncryptSHA256(PwbPassword.Password), AppConfiguration.GetAppConfig("pos_sno", Define.CONFIG_PATH), (bool)ChkAutoLogin.IsChecked ? "A" : "N");
                     CommClass reqApi = new CommClass();
                     var response = reqApi.RequestHttps(reqJson, Define.LOGIN_URL);
 
@@ -153,8 +153,8 @@ namespace RenreLia.Views
                     {
                         // The config keeps only the digits, which BtnBasicUser_Click puts the
                         // dashes back into. Define.USER_ID keeps the dashed text.
-                        AppConfiguration.SetAppConfig("user_id", TxtId.Text.ToString().Replace("-", ""), Define.CONFIG_PATH);
-                        Define.USER_ID = TxtId.Text.ToString();
+                        AppConfiguration.SetAppConfig("user_id", TxtId.Text.Replace("-", ""), Define.CONFIG_PATH);
+                        Define.USER_ID = TxtId.Text;
 
                         // The token is written to the config only when auto-login is checked.
                         // Otherwise only login_status is removed.
@@ -517,9 +517,8 @@ namespace RenreLia.Views
 
                 // DispatcherTimer ticks run on the UI thread, every Define.SET_ISSUE_OTP_INTERVAL
                 // seconds, so the tick handler can touch controls directly.
-                setOtpDispatcher.Tick += new EventHandler(DispatcherGuestOtpTick);
-                int setOtpInterval = Define.SET_ISSUE_OTP_INTERVAL;
-                setOtpDispatcher.Interval = TimeSpan.FromSeconds(setOtpInterval);
+                setOtpDispatcher.Tick += DispatcherGuestOtpTick;
+                setOtpDispatcher.Interval = TimeSpan.FromSeconds(Define.SET_ISSUE_OTP_INTERVAL);
                 setOtpDispatcher.Start();
             }
             catch (Exception ex)
@@ -629,8 +628,8 @@ namespace RenreLia.Views
                 issuedOtp = resOtpIssueRes.otp;
                 // The code is shown as two groups of three, for example "1 2 3  4 5 6".
                 LblDisplayOtp.Content = $"{resOtpIssueRes.otp[0]} {resOtpIssueRes.otp[1]} {resOtpIssueRes.otp[2]}  {resOtpIssueRes.otp[3]} {resOtpIssueRes.otp[4]} {resOtpIssueRes.otp[5]}";
-                // 3 * 60 - 1 = 179 seconds, displayed as "2:59".
-                otpTimeCount = 179;//(3 * 60) - 1;
+                // Three minutes less one second, displayed as "2:59".
+                otpTimeCount = 3 * 60 - 1;
                 UpdateTimeDisplay(otpTimeCount);
             }
             catch (Exception ex)
