@@ -176,8 +176,8 @@ namespace RenreLia.Views
                         // covers exactly the dialog's lifetime.
                         main.GrdModalBackground.Visibility = Visibility.Visible;
 
-                        FirstLoginWindow autoUpdateWindow = new FirstLoginWindow();
-                        autoUpdateWindow.ShowDialog();
+                        FirstLoginWindow firstLoginWindow = new FirstLoginWindow();
+                        firstLoginWindow.ShowDialog();
 
                         main.GrdModalBackground.Visibility = Visibility.Hidden;
 
@@ -317,14 +317,14 @@ namespace RenreLia.Views
                             break;
                         case 12:
                             TxtId.Text += e.Text;
-                            var removeStr = TxtId.Text;
+                            var phoneNumber = TxtId.Text;
 
-                            removeStr = removeStr.Replace("-", "");
-                            removeStr = removeStr.Insert(3, "-");
+                            phoneNumber = phoneNumber.Replace("-", "");
+                            phoneNumber = phoneNumber.Insert(3, "-");
 
-                            removeStr = removeStr.Insert(8, "-");
+                            phoneNumber = phoneNumber.Insert(8, "-");
 
-                            TxtId.Text = removeStr;
+                            TxtId.Text = phoneNumber;
                             TxtId.Select(TxtId.Text.Length, 0);
                             e.Handled = true;
                             break;
@@ -465,8 +465,8 @@ namespace RenreLia.Views
                     if (otpIndex > 0)
                     {
                         main.GrdModalBackground.Visibility = Visibility.Visible;
-                        FirstLoginWindow autoUpdateWindow = new FirstLoginWindow();
-                        autoUpdateWindow.ShowDialog();
+                        FirstLoginWindow firstLoginWindow = new FirstLoginWindow();
+                        firstLoginWindow.ShowDialog();
                         main.GrdModalBackground.Visibility = Visibility.Hidden;
                     }
                     CommClass.CheckProcess("ObvifenMonitor", false);

@@ -14,7 +14,7 @@ namespace RenreLia.Views.Components
         public string[] Files { get; set; }
 
         private System.Timers.Timer timer;
-        private int timerLimit = 0;
+        private int tickCount = 0;
 
         public FirstOpenWindow()
         {
@@ -59,11 +59,11 @@ namespace RenreLia.Views.Components
         {
             // Counts elapsed ticks, so the window gives up after about 31 seconds even if no
             // terminal number was written.
-            timerLimit += 1;
+            tickCount += 1;
 
             // The config is reread on every tick, so a pos_sno saved by another part of the
             // program closes the spinner within a second.
-            if (!string.IsNullOrEmpty(AppConfiguration.GetAppConfig("pos_sno", Define.CONFIG_PATH)) || timerLimit > 30)
+            if (!string.IsNullOrEmpty(AppConfiguration.GetAppConfig("pos_sno", Define.CONFIG_PATH)) || tickCount > 30)
             {
                 // Close must run on the window's dispatcher because this handler is on a timer
                 // thread; a tick that arrives after closing can call Close again.
