@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media;
 
 namespace RenreLia.Views.Components
 {
@@ -36,7 +35,7 @@ namespace RenreLia.Views.Components
                 }
                 else
                 {
-                    Background = new SolidColorBrush(Color.FromRgb(77,82,255));
+                    Background = Define.COLOR_BLUEGENIE;
                 }
 
                 // The one-time-code heading replaces the login heading only while the login view

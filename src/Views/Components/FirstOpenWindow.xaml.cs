@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Windows;
-using System.Windows.Media;
 using System.Windows.Threading;
 
 namespace RenreLia.Views.Components
@@ -45,7 +44,7 @@ namespace RenreLia.Views.Components
                 }
                 else
                 {
-                    Background = new SolidColorBrush(Color.FromRgb(77, 82, 255));
+                    Background = Define.COLOR_BLUEGENIE;
                 }
             }
             catch (Exception ex)
