@@ -51,7 +51,7 @@ namespace RenreLia.Views
             }
         }
         /// <summary>
-        /// [정규화] 초기화
+        /// 초기화
         /// </summary>
         private void InitViewLogin()
         {
@@ -454,11 +454,11 @@ namespace RenreLia.Views
                 // login_status to A, whatever the checkbox says.
                 if (!string.IsNullOrEmpty(token))
                 {
-                    //4. 로그인 상태 변경
+                    // 로그인 상태 변경
                     AppConfiguration.SetAppConfig("login_status", "A", Define.CONFIG_PATH);
                     Define.LOGIN_STATUS = "A";
 
-                    // 1. 토큰 갱신 및 저장
+                    // 토큰 갱신 및 저장
                     AppConfiguration.SetAppConfig("token", CommClass.ProtectString(token), Define.CONFIG_PATH);
 
                     // OTP 로그인으로 들어온 경우 -> 무조건 POS 변경
@@ -470,7 +470,7 @@ namespace RenreLia.Views
                         main.GrdModalBackground.Visibility = Visibility.Hidden;
                     }
                     CommClass.CheckProcess("ObvifenMonitor", false);
-                    // 3. 메인 페이지 이동
+                    // 메인 페이지 이동
                     main.MainContent.Content = new ViewMainTemp();
                 }
                 else
@@ -553,7 +553,7 @@ namespace RenreLia.Views
                 }
                 else
                 {
-                    //97. INPUT or RENEW OTP 
+                    // INPUT or RENEW OTP
                     OtpMappingRequest reqOtpJson = new OtpMappingRequest(otpIndex);
 
                     CommClass reqCheckOtpApi = new CommClass();
@@ -600,7 +600,7 @@ namespace RenreLia.Views
         {
             try
             {
-                //96. DP 게스트 OTP 발행
+                // DP 게스트 OTP 발행
                 OtpIssueReq reqOtpJson = new OtpIssueReq(AppConfiguration.GetAppConfig("pos_sno", Define.CONFIG_PATH));
 
                 CommClass reqOtpApi = new CommClass();
